@@ -1,0 +1,4 @@
+namespace Assets.Plugins.Scripts.Util {
+    public delegate string LoadFile(string fileName);
+    public delegate byte[] LoadFileByte(string fileName);
+}
