@@ -9,7 +9,6 @@ using Assets.Plugins.Scripts.Util;
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using LitJson;
 
@@ -224,7 +223,7 @@ namespace Assets.Plugins.Scripts
         {
             ApkLoading.Instance.ShowProgress(GetLoadingStr("初始化主程序"), 0.02f);
 
-            GLog.Info("TorviDorLib Path:" + SystemConfig.torviDorLib);
+            GLog.Info("TorviDorLib Path:" + SystemConfig.briviriaGameLib);
 
             SimpleLoadAbRes.Instance.Init(this, SystemConfig.OutsideResPath);
 

@@ -1,14 +1,11 @@
 using System;
 using Assets.Plugins.Scripts;
 using Assets.Plugins.Scripts.Comlib;
-using Assets.Plugins.Scripts.Hotfix;
 using Assets.Plugins.Scripts.PlatForm;
 using Assets.Plugins.Scripts.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Plugins.Scripts.Core;
 using Assets.Plugins.Scripts.DownUpdate;
-using Assets.Scripts.UI.ModalWindow;
 
 namespace Assets.Plugins.Scripts.Login
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using Assets.Plugins.Scripts.Util;
-using UnityEngine.SceneManagement;
 
 namespace Assets.Plugins.Scripts.Login
 {
