@@ -37,14 +37,15 @@ namespace Assets.Plugins.Scripts.DownUpdate
         }
 
         /// <summary>
-        /// Same threading as AsynHttpGet. errFun runs only when HttpGetString returns null.
+        /// Same threading as AsynHttpGet. errFun runs when HttpGetString gives nothing, its answer to an
+        /// empty body or a failed request.
         /// </summary>
         public static void AsynHttpGetString(string url, Action<string> fun, Action errFun = null)
         {
             Action asynTaskAction = () =>
             {
                 var str = HttpGetString(url);
-                if (str != null)
+                if (!string.IsNullOrEmpty(str))
                 {
                     fun(str);
                 }
