@@ -186,8 +186,8 @@ public class ConfigHttpTests
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5Util.FormatMd5(Md5Util.CreateMd5(Encoding.UTF8.GetBytes("abc"))));
         Assert.Null(Md5Util.BuildFileMd5(file + ".missing"));
 
-        // The stamp is the local clock's seconds since 1970, less eight hours.
-        long expected = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds - 8 * 3600;
+        // The stamp is Unix time, whatever the local time zone.
+        long expected = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         Assert.InRange(long.Parse(TimeUtil.TimeStamp()), expected - 2, expected + 2);
         Assert.Equal(TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 2)), TimeUtil.ConvertToDateTime("86400"));
     }

@@ -16,7 +16,8 @@ public class ViewTests
         World.Fresh();
         SystemConfig.Init(World.Config());
         int ended = 0;
-        ApkLoading.Instance.Show(string.Empty, () => ended++);
+        // The end callback shows the screen again with its own end callback.
+        ApkLoading.Instance.Show(string.Empty, () => { ended++; ApkLoading.Instance.Show(string.Empty, () => ended += 10); });
         var screen = GameObject.Find("ApkLoading");
         var bar = World.Child<Slider>(screen, "ProBar");
         var percent = World.Child<Text>(screen, "Txt_ProcessNum");
@@ -33,10 +34,13 @@ public class ViewTests
         ApkLoading.Instance.SetProgressImmediate(0.8f);
         Assert.Equal("80%", percent.text);
         ApkLoading.Instance.SetProgress(1f);
-        World.Until(() => !screen.activeSelf);
+        World.Until(() => ended > 0);
         World.For(300);
         Assert.Equal(1, ended);
+        Assert.True(screen.activeSelf);
         Assert.Equal("0%", percent.text);
+        ApkLoading.Instance.Hide();
+        Assert.Equal(11, ended);
     }
 
     [Fact]
@@ -117,6 +121,13 @@ public class ViewTests
         SystemAlert.Instance.Hide();
         World.Click(alert, "Btn_Center");
         Assert.Equal(2, sure);
+
+        // A handler that opens a new alert keeps that alert's handler.
+        SystemAlert.Instance.Show("msg", () => SystemAlert.Instance.Show("next", () => sure += 10));
+        World.Click(alert, "Btn_Center");
+        Assert.True(alert.activeSelf);
+        World.Click(alert, "Btn_Center");
+        Assert.Equal(12, sure);
     }
 
     [Fact]

@@ -390,9 +390,9 @@ namespace Assets.Plugins.Scripts.Login
             }
 
             _txtProcessNum.text = Mathf.RoundToInt(_loadBar.value * 100) + "%";
-            if (_loadBar.value >= 1f)
+            if (_loadBar.value >= 1f && _endTimeKey == 0)
             {
-                // Reaching full schedules _Hide through the end timer. _Hide clears both timers.
+                // Reaching full schedules _Hide through one end timer. _Hide clears both timers.
                 _endTimeKey = EventQueue.AddTimer(100, 0, _Hide);
             }
 
@@ -429,20 +429,23 @@ namespace Assets.Plugins.Scripts.Login
         }
 
         /// <summary>
-        /// Each callback is cleared after it runs, so it fires once per registration.
+        /// Each callback is cleared before it runs, so it fires once per registration, and one that it
+        /// registers again stays.
         /// </summary>
         private void DoCallback()
         {
             if (_endCallBackAction != null)
             {
-                _endCallBackAction();
+                Action endAction = _endCallBackAction;
                 _endCallBackAction = null;
+                endAction();
             }
             
             if (_endCallbackDynaUpdate != null)
             {
-                _endCallbackDynaUpdate();
+                Action endCallbackDynaUpdate = _endCallbackDynaUpdate;
                 _endCallbackDynaUpdate = null;
+                endCallbackDynaUpdate();
             }
         }
 

@@ -117,7 +117,8 @@ namespace Assets.Plugins.Scripts.Login
         {
             _isShowing = false;
             // The alert is hidden first with callbacks kept. They are cleared after the handler
-            // runs, so each click fires at most once.
+            // runs, so each click fires at most once, unless the handler showed a new alert,
+            // whose handlers stay.
             Hide(false);
             if (obj == _btnSure.gameObject || obj == _btnCenter.gameObject)
             {
@@ -135,8 +136,11 @@ namespace Assets.Plugins.Scripts.Login
             }
 
 
-            _sureHandler = null;
-            _canCelHandler = null;
+            if (!_isShowing)
+            {
+                _sureHandler = null;
+                _canCelHandler = null;
+            }
         }
     }
 }

@@ -19,8 +19,8 @@ namespace Assets.Plugins.Scripts.Util
             try
             {
                 using (FileStream fileStream = File.OpenRead(filename))
+                using (MD5 md5 = MD5.Create())
                 {
-                    MD5 md5 = MD5.Create();
                     byte[] data = md5.ComputeHash(fileStream);
 
                     retStr = FormatMd5(data);

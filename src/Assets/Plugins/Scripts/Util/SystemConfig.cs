@@ -322,7 +322,7 @@ namespace Assets.Plugins.Scripts.Util {
 
         public static void SaveNoticeCheck(int noticeState) {
             SaveExtCfg("ShowNoticeState", noticeState.ToString());
-            int date = DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day;
+            int date = DateTime.Now.Year * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
             SaveExtCfg("NoticeLimitTime", date.ToString());
             SaveExtCfg();
         }

@@ -10,7 +10,7 @@ namespace Assets.Plugins.Scripts.Util {
 
         public static string TimeStamp() {
             DateTime startTime = new DateTime(1970, 1, 1);
-            long ts = ((System.DateTime.Now.Ticks - startTime.Ticks) / 10000000) - (3600 * 8);
+            long ts = (System.DateTime.UtcNow.Ticks - startTime.Ticks) / 10000000;
             return ts.ToString();
         }
 
