@@ -191,7 +191,7 @@ namespace Assets.Plugins.Scripts
             }
             else
             {
-                RutoerManager.Instance.GetRouterInfo(UpdataComplete);
+                RouterManager.Instance.GetRouterInfo(UpdataComplete);
             }
         }
 

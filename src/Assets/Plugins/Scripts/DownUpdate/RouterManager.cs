@@ -8,7 +8,7 @@ namespace Assets.Plugins.Scripts.DownUpdate
     /// <summary>
     /// Asks the router (syscfg Router) for this agent's config before the game starts.
     /// </summary>
-    public class RutoerManager : Single<RutoerManager>
+    public class RouterManager : Single<RouterManager>
     {
         /// <summary>
         /// Applies the answer's audit state, gm url and static resource address, then calls back. When
