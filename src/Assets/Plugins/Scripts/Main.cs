@@ -50,7 +50,7 @@ namespace Assets.Plugins.Scripts
         void Start()
         {
             InitSystemInfo();
-            CreateBackgoundCamera();
+            CreateBackgroundCamera();
             uiRoot = GameObject.Find("UIRoot");
 
             CanvasScaler canvasS = uiRoot.GetComponent<CanvasScaler>();
@@ -73,7 +73,7 @@ namespace Assets.Plugins.Scripts
             systemMemorySize = SystemInfo.systemMemorySize;
             resolution = Screen.currentResolution.width + "x" + Screen.currentResolution.height;
         }
-        void CreateBackgoundCamera()
+        void CreateBackgroundCamera()
         {
             GameObject go = new GameObject("BackgoundCamera");
             DontDestroyOnLoad(go);
@@ -136,14 +136,14 @@ namespace Assets.Plugins.Scripts
             string keyStr = "ResVersion";
             // Nothing is deleted when no ResVersion is stored. Both values must be integer
             // strings, or int.Parse throws.
-            string playerResVerion = SystemConfig.GetExtCfg(keyStr);
-            if (string.IsNullOrEmpty(playerResVerion))
+            string playerResVersion = SystemConfig.GetExtCfg(keyStr);
+            if (string.IsNullOrEmpty(playerResVersion))
             {
                 return;
             }
             string configVersion = SystemConfig.GetSysCfg(keyStr);
             //账号资源对应打包资源删掉
-            if (int.Parse(configVersion) > int.Parse(playerResVerion))
+            if (int.Parse(configVersion) > int.Parse(playerResVersion))
             {
                 // AppType "1" removes the whole OutsideResPath. Otherwise only resoutput.ab and
                 // four subfolders are removed.
@@ -179,24 +179,24 @@ namespace Assets.Plugins.Scripts
 
         private void GameInitComplete()
         {
-            FunctionUtil.DoFunc(CheckUpdata, "10201", string.Empty, "10205");           
+            FunctionUtil.DoFunc(CheckUpdate, "10201", string.Empty, "10205");           
         }
 
-        void CheckUpdata()
+        void CheckUpdate()
         {
             // The editor skips the router lookup and goes straight to completion.
             if (Application.isEditor)
             {
-                UpdataComplete();
+                UpdateComplete();
             }
             else
             {
-                RouterManager.Instance.GetRouterInfo(UpdataComplete);
+                RouterManager.Instance.GetRouterInfo(UpdateComplete);
             }
         }
 
 
-        void UpdataComplete()
+        void UpdateComplete()
         {
             GLog.Info("GameInit UpdateComplete");
             if (Main.AUDITING == 1)

@@ -22,8 +22,8 @@ namespace Assets.Plugins.Scripts.LoadingView
         {
             if (_loadingView == null)
             {
-                Object prefeb = Resources.Load("LoadingView", typeof(GameObject));
-                _loadingView = Object.Instantiate(prefeb) as GameObject;
+                Object prefab = Resources.Load("LoadingView", typeof(GameObject));
+                _loadingView = Object.Instantiate(prefab) as GameObject;
             }
 
             currentProcess = 0;

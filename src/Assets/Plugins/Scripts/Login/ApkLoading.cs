@@ -83,7 +83,7 @@ namespace Assets.Plugins.Scripts.Login
             {
                 _backGround.texture = (Texture2D)Resources.Load("FirstRes/Texture/login_bg");
             }
-            UpdateAutoSzie();
+            UpdateAutoSize();
 
             if (endAction != null)
             {
@@ -231,10 +231,10 @@ namespace Assets.Plugins.Scripts.Login
         /// <summary>
         /// 更新加载背景图
         /// </summary>
-        public void UpdateLoadingBg(Texture2D text)
+        public void UpdateLoadingBg(Texture2D tex)
         {
             if (null != _backGround)
-                _backGround.texture = text;
+                _backGround.texture = tex;
         }
 
         public void UpdateLoadingBg(Texture2D tex, Action endCallbackDynaUpdate)
@@ -326,7 +326,7 @@ namespace Assets.Plugins.Scripts.Login
         /// Fits the backgrounds to a 1334x750 design with 10 extra units so the screen edges stay
         /// covered.
         /// </summary>
-        void UpdateAutoSzie()
+        void UpdateAutoSize()
         {
             if (!_hasAutoFit)
             {

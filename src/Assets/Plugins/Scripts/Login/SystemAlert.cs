@@ -22,7 +22,7 @@ namespace Assets.Plugins.Scripts.Login
         bool _isShowing = false;
 
         Action _sureHandler;
-        Action _canCelHandler;
+        Action _cancelHandler;
 
         /// <summary>
         /// Passes a null cancel handler and leaves onlySure at true, so only the center button
@@ -51,7 +51,7 @@ namespace Assets.Plugins.Scripts.Login
             _alert.transform.SetAsLastSibling();
             _alert.gameObject.transform.localPosition = new Vector3(0, 0, -10000);
             _sureHandler = sure;
-            _canCelHandler = cancel;
+            _cancelHandler = cancel;
 
             // Whenever gmUrl is set, it is appended on its own line to every message.
             if (SystemConfig.gmUrl != string.Empty)
@@ -81,7 +81,7 @@ namespace Assets.Plugins.Scripts.Login
                 if (needClearCallBack)
                 {
                     _sureHandler = null;
-                    _canCelHandler = null;
+                    _cancelHandler = null;
                 }
             }
         }
@@ -129,9 +129,9 @@ namespace Assets.Plugins.Scripts.Login
             }
             else
             {
-                if (_canCelHandler != null)
+                if (_cancelHandler != null)
                 {
-                    _canCelHandler();
+                    _cancelHandler();
                 }
             }
 
@@ -139,7 +139,7 @@ namespace Assets.Plugins.Scripts.Login
             if (!_isShowing)
             {
                 _sureHandler = null;
-                _canCelHandler = null;
+                _cancelHandler = null;
             }
         }
     }
