@@ -237,13 +237,13 @@ namespace Assets.Plugins.Scripts
             }
             else   
             {
-                AssemblyLoader.Instance.LoadDlls(new Action(() =>
+                AssemblyLoader.Instance.LoadDlls(() =>
                 {
                     GLog.Info("--->dll load complete");
 
                     Type type = AssemblyLoader.Instance.GetDefType("Assets.Script.TorviDor");
                     this.gameObject.AddComponent(type);
-                }));
+                });
             }
         }
         

@@ -20,7 +20,7 @@ public class LoadingScript : MonoBehaviour {
     void Awake()
     {
         // Keeps this object alive across scene loads so the loading overlay survives the switch.
-        DontDestroyOnLoad(gameObject.transform.gameObject);
+        DontDestroyOnLoad(gameObject);
     }
 
     /// <summary>

@@ -362,9 +362,7 @@ namespace Assets.Plugins.Scripts.Login
         {
             var arr = new[]{"loading_lxdl","loading_schl","loading_scsb"};
             // The int overload of Range excludes its upper bound, so the index stays in range.
-            var random=UnityEngine.Random.Range(0,arr.Length);
-            var fileName = arr[random];
-            return fileName;
+            return arr[UnityEngine.Random.Range(0,arr.Length)];
         }
 
         /// <summary>

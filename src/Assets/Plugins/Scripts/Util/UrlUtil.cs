@@ -41,8 +41,7 @@ namespace Assets.Plugins.Scripts.Util {
             urlArgvPairLs.Add("apkVersion", apkVersion);
             urlArgvPairLs.Add("resVersion", resVersion);
             CheckAndroidAddChannelParam(urlArgvPairLs);
-            string reqUrl = FormatGetUrl(updateUrl + "/client_api/GetAgentConfig.php", urlArgvPairLs);
-            return reqUrl;
+            return FormatGetUrl(updateUrl + "/client_api/GetAgentConfig.php", urlArgvPairLs);
         }
 
         /// <summary>
