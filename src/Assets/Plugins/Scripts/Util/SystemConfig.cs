@@ -322,7 +322,8 @@ namespace Assets.Plugins.Scripts.Util {
 
         public static void SaveNoticeCheck(int noticeState) {
             SaveExtCfg("ShowNoticeState", noticeState.ToString());
-            int date = DateTime.Now.Year * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
+            DateTime today = DateTime.Today;
+            int date = today.Year * 10000 + today.Month * 100 + today.Day;
             SaveExtCfg("NoticeLimitTime", date.ToString());
             SaveExtCfg();
         }
